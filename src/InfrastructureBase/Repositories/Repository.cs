@@ -48,11 +48,7 @@ namespace BelvaNo.Repositories
             sbQuery.AppendLine("Insert into @tblorganizationLevels select *from organizationLevels option (maxrecursion 0);");
             sbQuery.AppendLine("select* from OrganizationStructure where OrganizationStructureId in (select * from @tblorganizationLevels)");
 
-            SqlParameter[] sqlPars = new SqlParameter[]
-            {
-                new SqlParameter("@Id", SqlDbType.BigInt),
-            };
-            return Context.Database.SqlQuery<TEntity>(sbQuery.ToString(), sqlPars).ToList();
+            return Context.Database.SqlQuery<TEntity>(sbQuery.ToString(), pm.ToArray()).ToList();
         }
 
         public IList<TEntity> GetSql(string query, string conditions)
