@@ -1,0 +1,7 @@
+namespace DALTATOArchitectureBase.Domain.Uow
+{
+    public interface IUnitOfWork
+    {
+        int Commit();
+    }
+}
