@@ -47,7 +47,6 @@ namespace BelvaNo.Tests
             File.Delete(_connectionString.Substring("Data Source=".Length));
         }
 
-        // what the file holds, read through a context of its own
         private OrganizationStructure Saved(long id)
         {
             using (var context = new ExampleContext(_connectionString))
@@ -93,7 +92,7 @@ namespace BelvaNo.Tests
         [Fact]
         public void GetSqlReturnsTheMatchingRows()
         {
-            var rows = _repository.GetSql("SELECT * FROM OrganizationStructure", "ParentId = " + _headId);
+            var rows = _repository.GetSql("SELECT * FROM OrganizationStructure", "ParentId = {0}", _headId);
 
             Assert.Equal(new[] { "Sales", "Finance" }, rows.Select(o => o.Name));
         }
@@ -101,6 +100,7 @@ namespace BelvaNo.Tests
         [Fact]
         public void Updates()
         {
+            _repository.Update(new OrganizationStructure { OrganizationStructureId = _headId, Name = "Main office" }, "Name");
             _repository.Update(new OrganizationStructure { OrganizationStructureId = _headId, Name = "Headquarters" });
             var departments = _repository.GetAll().Where(o => o.ParentId != null).ToList();
             departments.ForEach(o => o.Name += " department");
@@ -137,7 +137,7 @@ namespace BelvaNo.Tests
         [Fact]
         public void Deletes()
         {
-            _repository.Delete(_repository.GetById(_financeId));
+            _repository.Delete(_repository.GetAll().Single(o => o.Name == "Finance"));
             _repository.Delete(_salesId);
             _repository.Delete(999L);
             _repository.Delete(o => o.ParentId == null);

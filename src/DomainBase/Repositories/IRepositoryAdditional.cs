@@ -12,7 +12,7 @@ namespace DALTATOArchitectureBase.Domain.Repositories
 
         IList<TEntity> GetByProc(string procName, Dictionary<string, object> parameters);
 
-        IList<TEntity> GetSql(string query, string conditions);
+        IList<TEntity> GetSql(string query, string conditions, params object[] parameters);
 
         TEntity GetById(TK id);
 

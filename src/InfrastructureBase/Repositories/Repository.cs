@@ -51,9 +51,9 @@ namespace BelvaNo.Repositories
             return Context.Database.SqlQuery<TEntity>(sbQuery.ToString(), pm.ToArray()).ToList();
         }
 
-        public IList<TEntity> GetSql(string query, string conditions)
+        public IList<TEntity> GetSql(string query, string conditions, params object[] parameters)
         {
-            return Context.Database.SqlQuery<TEntity>(query + " WHERE " + conditions).ToList();
+            return Context.Database.SqlQuery<TEntity>(query + " WHERE " + conditions, parameters).ToList();
         }
 
 
@@ -173,6 +173,7 @@ namespace BelvaNo.Repositories
         /// <param name="modifiedProperties">Updated properties of the entity</param>
         public virtual TEntity Update(TEntity entity, params string[] modifiedProperties)
         {
+            AttachIfNot(entity);
             var entry = Context.Entry(entity);
             foreach (var prop in modifiedProperties)
             {
@@ -188,6 +189,7 @@ namespace BelvaNo.Repositories
 
         public void Delete(TEntity entity)
         {
+            AttachIfNot(entity);
             Table.Remove(entity);
         }
 
