@@ -24,7 +24,7 @@ namespace BelvaNo.Repositories
 
         #endregion
 
-        #region Constractors
+        #region Constructors
 
         protected Repository(DbContextBase context)
         {
